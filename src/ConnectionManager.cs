@@ -12,6 +12,7 @@ namespace BowlingStars3D
     {
         public static ConnectionManager instance;
         public SocketIO.SocketManager Manager;
+        public string serverUrl = "https://game-server.example:9001/bowlingapp.io/";
         GameData GameData;
         private NetManager netManager;
 
@@ -58,7 +59,7 @@ namespace BowlingStars3D
 
         public void Connect()
         {            
-            Manager = new SocketManager(new System.Uri("https://game-server.example:9001/bowlingapp.io/"), new SocketOptions());
+            Manager = new SocketManager(new System.Uri(serverUrl), new SocketOptions());
             Socket = Manager.GetSocket(Rooms[GameData.roomId - 1]);
             Socket.Once("CONNECTED", OnConnected);
             Socket.On("WHOCANPLAY", MyResponse);
