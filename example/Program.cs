@@ -9,8 +9,9 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
-if (args.Length > 0) Scenes.ServerUrl = args[0];
-if (args.Length > 1) Scenes.MatchUrl = args[1];
+if (args.Length > 0) Scenes.UserName = args[0];
+if (args.Length > 1) Scenes.ServerUrl = args[1];
+if (args.Length > 2) Scenes.MatchUrl = args[2];
 var taps = new BlockingCollection<string>();
 new Thread(() => { string line; while ((line = Console.ReadLine()) != null) taps.Add(line); taps.Add("quit"); }) { IsBackground = true }.Start();
 

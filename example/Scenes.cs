@@ -9,6 +9,7 @@ public static class Scenes
 {
     public static string ServerUrl = "http://127.0.0.1:9000/bowlingapp/";
     public static string MatchUrl = "http://127.0.0.1:9001/bowlingapp.io/";
+    public static string UserName = "Player 1";
 
     static Texture2D Texture(string name) => new Texture2D(128, 128, TextureFormat.ARGB32, false) { name = name };
     static Sprite Blank(string name) => Sprite.Create(Texture(name), new Rect(0, 0, 128, 128), new Vector2(0.5f, 0.5f));
@@ -33,6 +34,7 @@ public static class Scenes
         data.AddComponent<FacebookController>();
         GameData game = data.AddComponent<GameData>();
         game.serverUrl = ServerUrl;
+        game.userName = UserName;
         game.loadingBar = Add<Image>("LoadingBar").GetComponent<RectTransform>();
         game.loadingSprites = Blanks("Loading", 4);
         game.UserCleanTexture = Texture("UserClean");
