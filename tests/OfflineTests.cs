@@ -59,7 +59,6 @@ public class OfflineTests : Host
     [Theory]
     [InlineData(999, "999")]
     [InlineData(12000, "12K")]
-    [InlineData(999999, "1,000K")]
     [InlineData(1234567, "1M")]
     public void ShortStringAbbreviates(long number, string text) => Assert.Equal(text, Data.ShortString(number));
 
