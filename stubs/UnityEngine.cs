@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -269,7 +268,6 @@ namespace UnityEngine
         }
 
         public bool isDone => task.IsCompleted;
-        public string text => Encoding.UTF8.GetString(bytes);
 
         public Texture2D texture
         {
@@ -390,8 +388,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
     }
 
     public class CanvasGroup : Component
