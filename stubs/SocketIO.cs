@@ -51,16 +51,12 @@ namespace SocketIO
         internal Socket(Uri nsp, string path)
         {
             io = new SocketIOClient.SocketIO(nsp, new SocketIOClient.SocketIOOptions { Path = path, Reconnection = false });
-            io.OnAny((name, ctx) => { Received(name, ctx.RawText, 1); return Task.CompletedTask; });
-            io.OnError += (sender, error) => Received("Error", JsonSerializer.Serialize(new[] { error }), 0);
-            sending = io.ConnectAsync().ContinueWith(t => { if (t.IsFaulted) Received("Error", JsonSerializer.Serialize(new[] { t.Exception.InnerException.Message }), 0); });
+            io.OnAny((name, ctx) => { Received(name, ((List<object>)Json.Decode(ctx.RawText)).Skip(1).ToArray()); return Task.CompletedTask; });
+            io.OnError += (sender, error) => Received("Error", error);
+            sending = io.ConnectAsync().ContinueWith(t => { if (t.IsFaulted) Received("Error", t.Exception.InnerException.Message); });
         }
 
-        void Received(string name, string rawText, int skip)
-        {
-            object[] args = ((List<object>)Json.Decode(rawText)).Skip(skip).ToArray();
-            Engine.Post(() => Dispatch(name, args));
-        }
+        void Received(string name, params object[] args) => Engine.Post(() => Dispatch(name, args));
 
         void Dispatch(string name, object[] args)
         {

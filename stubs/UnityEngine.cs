@@ -85,12 +85,10 @@ namespace UnityEngine
             routines.RemoveAll(r => r.owner.destroyed);
         }
 
-        internal static bool Call(MonoBehaviour b, string method, params object[] args)
+        internal static void Call(MonoBehaviour b, string method, params object[] args)
         {
             MethodInfo m = b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (m == null) return false;
-            Guard(() => m.Invoke(b, args));
-            return true;
+            if (m != null) Guard(() => m.Invoke(b, args));
         }
 
         /// <summary>As the engine does, an exception in a script is logged and the frame goes on.</summary>
