@@ -80,6 +80,7 @@ namespace BowlingStars3D
         }
         void OpponentResponse(Socket socket, Packet packet, params object[] args)
         {
+            if (!iCanPlay && args[0].ToString() != opponentId) return;
             iCanPlay = false;
             opponentId = args[0].ToString();
             Socket.Emit("MYDATA", opponentId, myData);

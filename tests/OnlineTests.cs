@@ -117,9 +117,11 @@ public class OnlineTests : Host, IClassFixture<ServerProcess>
     [Fact]
     public void MatchmakingFillsTheOpponentOnBothSides()
     {
+        using Peer other = new Peer("/europe");
         using Peer peer = Match();
         Assert.Equal(("Zed", 900L, 2, 3, 0), (Data.opponentName, Data.opponentChips, Data.opponentBall, Data.opponentPin, Data.AiPlayer));
-        Assert.Contains("Player 1", peer.Got["OPPONENTDATA"]);
+        // Both peers answer the search; only the first is paired.
+        Assert.Contains("Player 1", Assert.Single(new[] { peer, other }, p => p.Got.ContainsKey("OPPONENTDATA")).Got["OPPONENTDATA"]);
         Assert.True(Data.opponentConnected);
     }
 
