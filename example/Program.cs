@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -54,7 +55,7 @@ static object Parse(string word, Type type)
 {
     if (type == typeof(GameObject)) return GameObject.Find(word);
     if (type.IsEnum) return Enum.Parse(type, word);
-    if (type != typeof(Vector3)) return Convert.ChangeType(word, type);
-    float[] v = word.Split(',').Select(float.Parse).ToArray();
+    if (type != typeof(Vector3)) return Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
+    float[] v = word.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
     return new Vector3(v[0], v[1], v[2]);
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using SocketIO;
 using SocketIO.Events;
 using SocketIO.JSON;
@@ -135,7 +136,7 @@ namespace BowlingStars3D
             results = Json.Decode(args[0].ToString()) as Dictionary<string, object>;
 
             Vector3 direction = GameData.StringToVector3(results["direction"].ToString());
-            float shootTime = float.Parse(results["shootTime"].ToString());
+            float shootTime = float.Parse(results["shootTime"].ToString(), CultureInfo.InvariantCulture);
 
             GameObject.Find("GameController").GetComponent<GameController>().PlayerShoot(direction, shootTime);
 
@@ -210,7 +211,7 @@ namespace BowlingStars3D
         {
             Dictionary<string, object> results = new Dictionary<string, object>();
             results["direction"] = (string)GameData.Vector3ToString(direction);
-            results["shootTime"] = (string)sTime.ToString();
+            results["shootTime"] = (string)sTime.ToString(CultureInfo.InvariantCulture);
             Socket.Emit("SHOOT", opponentId, Json.Encode(results));
         }
         #endregion

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 using UnityEngine.SceneManagement;
 
 namespace BowlingStars3D
@@ -256,7 +257,7 @@ namespace BowlingStars3D
         #region Vector3_String
         public string Vector3ToString(Vector3 v)
         {
-            return v.x + "," + v.y + "," + v.z;
+            return v.x.ToString(CultureInfo.InvariantCulture) + "," + v.y.ToString(CultureInfo.InvariantCulture) + "," + v.z.ToString(CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Expects at least three comma-separated floats; extra parts are ignored and fewer throw.
@@ -265,9 +266,9 @@ namespace BowlingStars3D
         {
             string[] Points = s.Split(",".ToCharArray());
             return new Vector3(
-                float.Parse(Points[0]),
-                float.Parse(Points[1]),
-                float.Parse(Points[2])
+                float.Parse(Points[0], CultureInfo.InvariantCulture),
+                float.Parse(Points[1], CultureInfo.InvariantCulture),
+                float.Parse(Points[2], CultureInfo.InvariantCulture)
             );
         }
         #endregion

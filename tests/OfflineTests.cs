@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using BowlingStars3D;
 using UnityEngine;
@@ -66,6 +67,7 @@ public class OfflineTests : Host
     public void VectorsAndOpponentReset()
     {
         Frames(0.1f);
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Vector3 v = Data.StringToVector3(Data.Vector3ToString(new Vector3(1.5f, -2f, 30f)));
         Assert.Equal((1.5f, -2f, 30f), (v.x, v.y, v.z));
         Data.opponentName = "Zed";

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using BowlingStars3D;
@@ -141,13 +142,14 @@ public class OnlineTests : Host, IClassFixture<ServerProcess>
     {
         using Peer peer = Match();
         Rigidbody ball = GameController.instance.Ball;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         peer.Emit("SHOOT", peer.OpponentId, "{\"direction\":\"0,0,1\",\"shootTime\":\"0.5\"}");
         peer.Emit("CHANGEPOSITION", peer.OpponentId, 0.3);
         peer.Emit("CHANGEBALL", peer.OpponentId, 4);
         peer.Emit("CHANGEPIN", peer.OpponentId, 5);
         Until(() => Data.opponentPin == 5);
         Assert.Equal((0.3f, 4), (ball.transform.position.x, Data.opponentBall));
-        Assert.True(ball.velocity.z > 0 && Printed("sound: FireBall"));
+        Assert.True(ball.velocity.z == 20f && Printed("sound: FireBall"));
 
         ConnectionManager connection = ConnectionManager.instance;
         connection.SendShoot(new Vector3(0, 0, 1), 0.5f);
@@ -157,6 +159,7 @@ public class OnlineTests : Host, IClassFixture<ServerProcess>
         connection.SendLeave();
         Until(() => peer.Got.ContainsKey("LEAVE") && Printed("sound: Lost"));
         Assert.Contains("0,0,1", peer.Got["SHOOT"]);
+        Assert.Contains("0.5", peer.Got["SHOOT"]);
         Assert.Contains("0.7", peer.Got["CHANGEPOSITION"]);
         Assert.True(peer.Got.ContainsKey("CHANGEBALL") && peer.Got.ContainsKey("CHANGEPIN"));
     }
