@@ -48,7 +48,7 @@ public class TopUserController : MonoBehaviour {
 
 		// On error the callback never runs, so the picture keeps its previous sprite.
 		if (www.error == null) {
-			Texture2D image =  new Texture2D(www.texture.width, www.texture.height, TextureFormat.DXT1, false);
+			Texture2D image =  new Texture2D(2, 2, TextureFormat.DXT1, false);
 			www.LoadImageIntoTexture(image);
 			result(Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f)));
 		}

@@ -267,16 +267,6 @@ namespace UnityEngine
 
         public bool isDone => task.IsCompleted;
 
-        public Texture2D texture
-        {
-            get
-            {
-                var t = new Texture2D(8, 8, TextureFormat.ARGB32, false);
-                LoadImageIntoTexture(t);
-                return t;
-            }
-        }
-
         /// <summary>Takes the size from a PNG's header; other data leaves the texture as it is.</summary>
         public void LoadImageIntoTexture(Texture2D t)
         {
