@@ -12,7 +12,7 @@ namespace BowlingStars3D
     public class ConnectionManager : MonoBehaviour
     {
         public static ConnectionManager instance;
-        public SocketIO.SocketManager Manager;
+        public SocketManager Manager;
         public string serverUrl = "https://game-server.example:9001/bowlingapp.io/";
         GameData GameData;
         private NetManager netManager;
@@ -48,12 +48,12 @@ namespace BowlingStars3D
             opponentId = string.Empty;
 
             Dictionary<string, object> myDictionary = new Dictionary<string, object>();
-            myDictionary["ID"] = (object)GameData.userID;
-            myDictionary["Name"] = (object)GameData.userName;
-            myDictionary["FBID"] = (object)GameData.userFBID;
-            myDictionary["Chips"] = (object)GameData.userChips;
-            myDictionary["Ball"] = (object)GameData.userBall;
-            myDictionary["Pin"] = (object)GameData.userPin;
+            myDictionary["ID"] = GameData.userID;
+            myDictionary["Name"] = GameData.userName;
+            myDictionary["FBID"] = GameData.userFBID;
+            myDictionary["Chips"] = GameData.userChips;
+            myDictionary["Ball"] = GameData.userBall;
+            myDictionary["Pin"] = GameData.userPin;
 
             myData = Json.Encode(myDictionary);
         }
@@ -70,7 +70,7 @@ namespace BowlingStars3D
             Socket.On("CHANGEPOSITION", OnChangePosition);
             Socket.On("CHANGEBALL", OnChangeBall);
             Socket.On("CHANGEPIN", OnChangePin);
-            Socket.On("LEAVE", OnOpLeave);
+            Socket.On("LEAVE", OnOpponentLeave);
             Socket.On(SocketIOEventTypes.Error, (socket, packet, args) => Debug.LogError(string.Format("Error: {0}", args[0].ToString())));
         }
         void OnConnected(Socket socket, Packet packet, params object[] args)
@@ -90,10 +90,10 @@ namespace BowlingStars3D
 
         void MyResponse(Socket socket, Packet packet, params object[] args)
         {
-            string _otherPlayerId = args[0].ToString();
-            if (iCanPlay && _otherPlayerId != mySocketId)
+            string otherPlayerId = args[0].ToString();
+            if (iCanPlay && otherPlayerId != mySocketId)
             {
-                opponentId = _otherPlayerId;
+                opponentId = otherPlayerId;
                 iCanPlay = false;
                 Socket.Emit("ICANPLAY", opponentId, mySocketId);
             }
@@ -101,8 +101,7 @@ namespace BowlingStars3D
         void OnOpponentData(Socket socket, Packet packet, params object[] args)
         {
             StopCoroutine("WaitForOpponents");
-            Dictionary<string, object> results = new Dictionary<string, object>();
-            results = Json.Decode(args[0].ToString()) as Dictionary<string, object>;
+            Dictionary<string, object> results = Json.Decode(args[0].ToString()) as Dictionary<string, object>;
             GameData.opponentID = long.Parse(results["ID"].ToString());
             GameData.opponentName = results["Name"].ToString();
             GameData.opponentFBID = results["FBID"].ToString();
@@ -121,7 +120,7 @@ namespace BowlingStars3D
                 myDataSent = true;
             }
         }
-        void OnOpLeave(Socket socket, Packet packet, params object[] args)
+        void OnOpponentLeave(Socket socket, Packet packet, params object[] args)
         {
             GuiController.instance.showWin();
             GameData.opponentConnected = false;
@@ -131,9 +130,7 @@ namespace BowlingStars3D
 
         void OnShoot(Socket socket, Packet packet, params object[] args)
         {
-            Dictionary<string, object> results = new Dictionary<string, object>();
-
-            results = Json.Decode(args[0].ToString()) as Dictionary<string, object>;
+            Dictionary<string, object> results = Json.Decode(args[0].ToString()) as Dictionary<string, object>;
 
             Vector3 direction = GameData.StringToVector3(results["direction"].ToString());
             float shootTime = float.Parse(results["shootTime"].ToString(), CultureInfo.InvariantCulture);
@@ -207,11 +204,11 @@ namespace BowlingStars3D
         {
             Socket.Emit("CHANGEPOSITION", opponentId, pos);
         }
-        public void SendShoot(Vector3 direction, float sTime)
+        public void SendShoot(Vector3 direction, float shootTime)
         {
             Dictionary<string, object> results = new Dictionary<string, object>();
-            results["direction"] = (string)GameData.Vector3ToString(direction);
-            results["shootTime"] = (string)sTime.ToString(CultureInfo.InvariantCulture);
+            results["direction"] = GameData.Vector3ToString(direction);
+            results["shootTime"] = shootTime.ToString(CultureInfo.InvariantCulture);
             Socket.Emit("SHOOT", opponentId, Json.Encode(results));
         }
         #endregion
