@@ -32,8 +32,8 @@ namespace BowlingStars3D
         public long userRank = 999;
         public bool updateGui = true;
         #endregion
-        #region oponent_variables
-        [Header("Oponent Variables")]
+        #region opponent_variables
+        [Header("Opponent Variables")]
         public long opponentID;
         public string opponentFBID = string.Empty;
         public Sprite opponentImage;
@@ -174,18 +174,18 @@ namespace BowlingStars3D
             GameObject ConnectionDialog = GameObject.Find("ConnectionDialog");
             LeanTween.scale(ConnectionDialog.GetComponent<RectTransform>(), new Vector3(1f, 1f, 1f), 0.4f).setEase(LeanTweenType.easeOutBack);
         }
-        public void retryConnect(GameObject parrent)
+        public void retryConnect(GameObject parent)
         {
             // The check runs only after the shrink finishes, so a failed retry can scale the same
             // dialog back up.
-            LeanTween.scale(parrent.GetComponent<RectTransform>(), new Vector3(0f, 0f, 0f), 0.2f).setOnComplete(() => {
+            LeanTween.scale(parent.GetComponent<RectTransform>(), new Vector3(0f, 0f, 0f), 0.2f).setOnComplete(() => {
 
                 checkInternet();
             });
         }
-        public void playOffline(GameObject parrent)
+        public void playOffline(GameObject parent)
         {
-            LeanTween.scale(parrent.GetComponent<RectTransform>(), new Vector3(0f, 0f, 0f), 0.2f).setOnComplete(() => {
+            LeanTween.scale(parent.GetComponent<RectTransform>(), new Vector3(0f, 0f, 0f), 0.2f).setOnComplete(() => {
                 SceneManager.LoadScene("GameScene");
             });
         }
@@ -279,13 +279,12 @@ namespace BowlingStars3D
             opponentName = "Player 2";
             opponentConnected = false;
             // The rect is fixed at 128×128, so UserCleanTexture must be at least that size.
-            opponentImage = Sprite.Create(UserCleanTexture, new Rect(0f, 0f, 128f, 128f), new Vector2(0.5f, 0.5f)); ;
+            opponentImage = Sprite.Create(UserCleanTexture, new Rect(0f, 0f, 128f, 128f), new Vector2(0.5f, 0.5f));
             opponentChips = 0;
             opponentBall = 0;
             opponentPin = 0;
         }
         #region SINGLEPLAYER
         #endregion
-        private static System.Action bk;
     }
 }
