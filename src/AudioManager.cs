@@ -101,20 +101,20 @@ namespace BowlingStars3D
 		//--------------------------------------	
         public void PlayMenuEffect(SoundEffects effect)
         {
-            AudioClip effectSource = null;
+            AudioClip audio = null;
             switch (effect)
             {
                 case SoundEffects.Click:
-                    effectSource = ClickEffect;
+                    audio = ClickEffect;
                     break;
                 case SoundEffects.Collect:
-                    effectSource = CollectEffect;
+                    audio = CollectEffect;
                     break;
                 case SoundEffects.Dialog:
-                    effectSource = Dialog;
+                    audio = Dialog;
                     break;
             }
-            PitchedSource.PlayOneShot(effectSource);
+            PitchedSource.PlayOneShot(audio);
         }
 
 		//--------------------------------------
