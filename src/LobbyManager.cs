@@ -98,23 +98,23 @@ namespace BowlingStars3D
         /// </summary>
         public void SearchingAnimation()
         {
-            LeanTween.moveX(Avatar.GetComponent<RectTransform>(), 0, 0.3f).setEase(LeanTweenType.easeOutCirc).setOnComplete(() =>
+            LeanTween.moveX(Avatar, 0, 0.3f).setEase(LeanTweenType.easeOutCirc).setOnComplete(() =>
               { 
                   LeanTween.moveX(VSFX, 200, 0.5f).setOnComplete(()=> 
                   {
-                      VSFX.GetComponent<RectTransform>().localPosition = new Vector3(-200, 0, 0);
+                      VSFX.localPosition = new Vector3(-200, 0, 0);
                   });
                   // The opponent slot shows whichever placeholder sprite is passing through, which
                   // gives the cycling-faces search effect.
-                  OpponentImage.sprite = AvatarImage.GetComponent<Image>().sprite;
-                  LeanTween.moveX(Avatar.GetComponent<RectTransform>(), 500, 0.3f).setEase(LeanTweenType.easeInCirc).setOnComplete(() =>
+                  OpponentImage.sprite = AvatarImage.sprite;
+                  LeanTween.moveX(Avatar, 500, 0.3f).setEase(LeanTweenType.easeInCirc).setOnComplete(() =>
                   {
                       // Random.Range with int arguments excludes the upper bound, so only
                       // Avatars[0..8] are ever picked; the array needs at least 9 entries.
                       AvatarImage.sprite = Avatars[UnityEngine.Random.Range(0, 9)];
                       // Snaps back to the left edge so the next pass slides in from x = -500 to 0,
                       // then out to 500.
-                      Avatar.GetComponent<RectTransform>().localPosition = new Vector3(-500, 0, 0);
+                      Avatar.localPosition = new Vector3(-500, 0, 0);
                       if (GameData.opponentConnected)
                       {
                           StartGame();
