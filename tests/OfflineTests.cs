@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The jobs that run with the game's servers closed.</summary>
+/// <summary>What runs with the game's servers closed.</summary>
 public class OfflineTests : Host
 {
     public OfflineTests() : base("http://127.0.0.1:1")

@@ -63,7 +63,7 @@ sealed class Peer : IDisposable
     }
 }
 
-/// <summary>The jobs that need the game's servers, through the stand-in.</summary>
+/// <summary>What needs the game's servers, run against the stand-in.</summary>
 public class OnlineTests : Host, IClassFixture<ServerProcess>
 {
     readonly ServerProcess server;
